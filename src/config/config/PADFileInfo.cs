@@ -195,7 +195,7 @@ namespace calrivex.MouseControl {
         /// <param name="paperHeight">用紙の高さ</param>
         /// <returns></returns>
         private static Dictionary<String, User_area> getComAreaOfPP(String baseFilePath, float paperWidth, float paperHeight) {
-            String imagePath = Path.Combine(Path.GetDirectoryName(baseFilePath), "paperinfo\\paperinfo_powerpoint.png");
+            String imagePath = Path.Combine(Path.GetDirectoryName(baseFilePath), "paperinfo", "paperinfo_powerpoint.png");
             String paperInfoFileName = Path.Combine(Path.GetDirectoryName(imagePath), "paperinfo.xml");
 
             Dictionary<String, User_area> paperInfoAreaInfo = new Dictionary<String, User_area>();
@@ -414,17 +414,19 @@ namespace calrivex.MouseControl {
                 return false;
             }
             UserArea drawingArea = null;
+            UserArea pageDocCameraArea = null;
             foreach (UserArea userArea in userAreas) {
                 if (userArea.name.Equals(drawingAreaName)) {
                     drawingArea = userArea;
                 } else if (userArea.name.Equals(DocCameraAreaName)) {
-                    docCameraArea = userArea;
+                    pageDocCameraArea = userArea;
                 }
             }
 
-            if (drawingArea == null || docCameraArea == null) {
+            if (drawingArea == null || pageDocCameraArea == null) {
                 return false;
             }
+            docCameraArea = pageDocCameraArea;
 
             docCameraAreaTL = new Point((int)(docCameraArea.left - drawingArea.left), (int)(docCameraArea.top - drawingArea.top));
             return true;

@@ -1,0 +1,47 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace calrivex.MouseControl.Tests
+{
+    public class StartTests
+    {
+        /// <summary>
+        /// ビルドしたプログラムを起動し、ペンのサンプルを標準入力に渡して終了コードを返す
+        /// </summary>
+        public static int RunProgram(string samples, params string[] args)
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Mouse_Emulation_GUI.exe");
+            bool windows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+            ProcessStartInfo psi = new ProcessStartInfo(windows ? exe : "mono",
+                (windows ? "" : "\"" + exe + "\" ") + string.Join(" ", args));
+            psi.UseShellExecute = false;
+            psi.RedirectStandardInput = true;
+            using (Process p = Process.Start(psi))
+            {
+                p.StandardInput.Write(samples);
+                p.StandardInput.Close();
+                Assert.True(p.WaitForExit(60000));
+                return p.ExitCode;
+            }
+        }
+
+        [Fact]
+        public void StartRunsSamplesAndExitsAtEndOfInput()
+        {
+            Assert.Equal(0, RunProgram("264.0.1.1 4000 3000\n264.0.1.1 4008 3000\nup\nnot a sample\n"));
+        }
+
+        [Fact]
+        public void StartWithoutPresetsExitsOne()
+        {
+            string dir = Data.NewDir();
+            string settings = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "settings");
+            File.Copy(Path.Combine(settings, "default.xml"), Path.Combine(dir, "default.xml"));
+            File.Copy(Path.Combine(settings, "default.pad"), Path.Combine(dir, "default.pad"));
+            File.Copy(Path.Combine(settings, "mouse.pad"), Path.Combine(dir, "mouse.pad"));
+            Assert.Equal(1, RunProgram("", "\"" + dir + "\""));
+        }
+    }
+}
