@@ -30,7 +30,9 @@ namespace calrivex.MouseControl.Tests
         [Fact]
         public void StartRunsSamplesAndExitsAtEndOfInput()
         {
-            Assert.Equal(0, RunProgram("264.0.1.1 4000 3000\n264.0.1.1 4008 3000\nup\nnot a sample\n"));
+            // 出荷設定の%SCREEN(60,60,400x300)は画面1024x768へ0.32倍で写る
+            Assert.Equal(0, RunProgram("264.0.1.1 4000 3000\nup\nnot a sample\n264.0.1.1 1230 1030\nup\n"));
+            Assert.Equal(new System.Drawing.Point(240, 176), System.Windows.Forms.Cursor.Position);
         }
 
         [Fact]
