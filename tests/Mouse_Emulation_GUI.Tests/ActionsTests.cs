@@ -44,7 +44,7 @@ namespace calrivex.MouseControl.Tests
             Actions actions = NewActions("",
                 Data.Action("Action_Click", "AFTER", Data.Event(1, "", "CLICK", "50,60"))
                 + Data.Action("Action_Keys", "AFTER", Data.Event(2, "", "PASTE", "world") + Data.Event(1, "", "SHORTCUT", "CTRL+A"))
-                + Data.Action("Action_Mode", "AFTER", Data.Event(1, "!Action_Mode", "MOUSEMODE", "LBUTTONDOWN")
+                + Data.Action("Action_Mode", "BEFORE", Data.Event(1, "!Action_Mode", "MOUSEMODE", "LBUTTONDOWN")
                     + Data.Event(1, "", "MOUSEMODE", "LBUTTONUP")),
                 "Action_Click", "Action_Keys", "Action_Mode");
             string modes = "";
@@ -67,8 +67,10 @@ namespace calrivex.MouseControl.Tests
                 Assert.Equal("world", form.Text1.Text);
             }
 
-            actions.CheckEventUserAreaAfter(AppConfig.ActiveOperateSettingFile, PAGE, 400, PenY(2));
-            actions.CheckEventUserAreaAfter(AppConfig.ActiveOperateSettingFile, PAGE, 400, PenY(2));
+            // BEFOREのエリアはペンダウンでだけ動く
+            Assert.False(actions.CheckEventUserAreaAfter(AppConfig.ActiveOperateSettingFile, PAGE, 400, PenY(2)));
+            actions.CheckEventUserAreaBefore(AppConfig.ActiveOperateSettingFile, PAGE, 400, PenY(2));
+            actions.CheckEventUserAreaBefore(AppConfig.ActiveOperateSettingFile, PAGE, 400, PenY(2));
             Assert.Equal("down up", modes);
             Assert.False(actions.CheckEventUserAreaAfter(AppConfig.ActiveOperateSettingFile, PAGE, 400, 100));
         }
@@ -108,6 +110,9 @@ namespace calrivex.MouseControl.Tests
             raised = "";
             Assert.True(actions.CheckComEventUserArea(AppConfig.ActiveOperateSettingFile, "Action_Tool", "AFTER"));
             Assert.Equal("toolbox pen;", raised);
+            actions.ActionArea = AppConfig.ActiveOperateSettingFile.m_ActionAreas[1];
+            Assert.True(actions.ExecuteAction());
+            Assert.Equal("toolbox pen;toolbox pen;", raised);
         }
     }
 }

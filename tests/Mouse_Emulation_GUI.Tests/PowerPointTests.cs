@@ -87,6 +87,10 @@ namespace calrivex.MouseControl.Tests
             RectangleF pen = PADFileInfo.GetUserAreaBounds("264.0.8.1", "EventPen_Next");
             Assert.InRange(pen.Top, 300, 400);
             Assert.InRange(pen.Left, 60, 200);
+
+            PADFileInfo.setScreenArea(42, 52, 100, 80, 62, 72, 50, 40);
+            Assert.Equal(new RectangleF(20, 10, 100, 80), PADFileInfo.GetUserAreaBounds("264.0.1.1", "%SCREEN"));
+            Assert.Equal(new RectangleF(40, 30, 50, 40), PADFileInfo.GetUserAreaBounds("264.0.8.1", "%SCREEN"));
         }
     }
 }

@@ -59,13 +59,14 @@ namespace calrivex.MouseControl.Tests
                 form.Log.Clear();
                 string raised = "";
                 screens.RButtonDown += delegate { raised += "down "; };
+                screens.RButtonMove += delegate { raised += "move "; };
                 screens.RButtonUp += delegate { raised += "up"; };
                 screens.DoScreenArea(AppConfig.ActiveOperateSettingFile, "264.0.1.1", 680, 580, false);
                 System.Threading.Thread.Sleep(300);
                 screens.DoScreenArea(AppConfig.ActiveOperateSettingFile, "264.0.1.1", 682, 580, false);
                 screens.MouseUp();
                 TestForm.Pump(300);
-                Assert.Equal("down up", raised);
+                Assert.Equal("down move move up", raised);
                 Assert.Equal(new[] { "Right down 100,50", "Right up 101,50" }, form.Log.ToArray());
             }
         }
