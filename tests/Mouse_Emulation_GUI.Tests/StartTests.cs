@@ -40,9 +40,10 @@ namespace calrivex.MouseControl.Tests
         {
             string dir = Data.NewDir();
             string settings = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "settings");
-            File.Copy(Path.Combine(settings, "default.xml"), Path.Combine(dir, "default.xml"));
-            File.Copy(Path.Combine(settings, "default.pad"), Path.Combine(dir, "default.pad"));
-            File.Copy(Path.Combine(settings, "mouse.pad"), Path.Combine(dir, "mouse.pad"));
+            foreach (string name in new[] { "default.xml", "default.pad", "mouse.pad" })
+            {
+                File.Copy(Path.Combine(settings, name), Path.Combine(dir, name));
+            }
             Assert.Equal(1, RunProgram("", "\"" + dir + "\""));
         }
     }

@@ -26,9 +26,10 @@ namespace calrivex.MouseControl
             string folder = (args.Length > 0) ? args[0]
                 : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "settings");
 
-            if (!AppConfig.DefaultOperateSettingFileLoad(Path.Combine(folder, "default.xml"), null))
+            string defaultFile = Path.Combine(folder, "default.xml");
+            if (!AppConfig.DefaultOperateSettingFileLoad(defaultFile, null))
             {
-                Console.Error.WriteLine("cannot load the default settings: " + Path.Combine(folder, "default.xml"));
+                Console.Error.WriteLine("cannot load the default settings: " + defaultFile);
                 return 1;
             }
             string presetFolder = Path.Combine(folder, "presets");
