@@ -65,6 +65,15 @@ namespace calrivex.MouseControl.Tests
                 TestForm.Pump(500);
                 Assert.Equal("world", Clipboard.GetText());
                 Assert.Equal("world", form.Text1.Text);
+
+                // 空の部分があるショートカットでもCTRLを離す
+                AppConfig.Event keys = new AppConfig.Event();
+                keys.eventValue = "CTRL+";
+                actions.doShortcutEvent(keys);
+                keys.eventValue = "B";
+                actions.doShortcutEvent(keys);
+                TestForm.Pump(300);
+                Assert.Equal("worldb", form.Text1.Text);
             }
 
             // BEFOREのエリアはペンダウンでだけ動く

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using Xunit;
 
 namespace calrivex.MouseControl.Tests
@@ -59,6 +61,12 @@ namespace calrivex.MouseControl.Tests
 
             AppConfig.setScreenAreaMargin(10, 20, 30, 40);
             Assert.Equal(new float[] { 10, 20, 40, 30 }, AppConfig.getScreenAreaMargin());
+            // 小数点がカンマの環境でも保存した値を読める
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            AppConfig.setScreenAreaMargin(10.5f, 20, 30, 40);
+            Thread.CurrentThread.CurrentCulture = culture;
+            Assert.Equal(new float[] { 10.5f, 20, 40, 30 }, AppConfig.getScreenAreaMargin());
             AppConfig.setScreenAreaMargin(0, 5000, 0, 5000);
             Assert.Null(AppConfig.getScreenAreaMargin());
         }

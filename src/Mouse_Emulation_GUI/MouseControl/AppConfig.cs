@@ -370,7 +370,7 @@ namespace calrivex.MouseControl
 						optlist.Add(option);
 						if (option.optionName.Equals("Margin", StringComparison.OrdinalIgnoreCase))
 						{
-							option.optionValue = top + "," + left + "," + right + "," + bottom;
+							option.optionValue = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", top, left, right, bottom);
 							flexChk = true;
 						}
 					}
@@ -379,7 +379,7 @@ namespace calrivex.MouseControl
 				{
 					Option optionNew = new Option();
 					optionNew.optionName = "Margin";
-					optionNew.optionValue = top + "," + left + "," + right + "," + bottom;
+					optionNew.optionValue = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", top, left, right, bottom);
 					optlist.Add(optionNew);
 					sArea.m_Options = optlist.ToArray();
 				}

@@ -499,7 +499,7 @@ namespace calrivex.MouseControl
             keyStr = keyStr.Replace(" ", "");
             keyStr = keyStr.ToUpper();
 
-            string[] keyArray = keyStr.Split('+');
+            string[] keyArray = keyStr.Split(new char[] { '+' }, StringSplitOptions.RemoveEmptyEntries);
             int nextCode;
             for (int nIndex = 0; nIndex < keyArray.Length; nIndex++)
             {
