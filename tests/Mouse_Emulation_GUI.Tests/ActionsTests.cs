@@ -28,7 +28,7 @@ namespace calrivex.MouseControl.Tests
             Actions actions = new Actions();
             actions.ScreenBounds = Screen.PrimaryScreen.Bounds;
             actions.UserAreaInfo = PADFileInfo.UserAreaInfo;
-            actions.DefaultUserAreaInfo = PADFileInfo.DeafultUserAreaInfo;
+            actions.DefaultUserAreaInfo = PADFileInfo.DefaultUserAreaInfo;
             actions.DefaultTarget = AppConfig.DefaultTargetApplication;
             return actions;
         }
@@ -48,8 +48,8 @@ namespace calrivex.MouseControl.Tests
                     + Data.Event(1, "", "MOUSEMODE", "LBUTTONUP")),
                 "Action_Click", "Action_Keys", "Action_Mode");
             string modes = "";
-            actions.ModeChangeLButtonDownEventHander += delegate { modes += "down "; };
-            actions.ModeChangeLButtonUpEventHander += delegate { modes += "up"; };
+            actions.ModeChangeLButtonDownEventHandler += delegate { modes += "down "; };
+            actions.ModeChangeLButtonUpEventHandler += delegate { modes += "up"; };
 
             using (TestForm form = new TestForm())
             {
@@ -95,7 +95,7 @@ namespace calrivex.MouseControl.Tests
             string raised = "";
             actions.ActionToolBoxEvent += delegate(object sender, System.EventArgs e) { raised += "toolbox " + sender + ";"; };
             actions.ActionDiagramEvent += delegate(object sender, System.EventArgs e) { raised += "diagram " + sender + ";"; };
-            actions.ModeChangeRButtonDownEventHander += delegate { raised += "rdown;"; };
+            actions.ModeChangeRButtonDownEventHandler += delegate { raised += "rdown;"; };
 
             // デフォルトのエリアがプリセットより先
             actions.CheckEventUserAreaAfter(AppConfig.ActiveOperateSettingFile, PAGE, 400, PenY(0));

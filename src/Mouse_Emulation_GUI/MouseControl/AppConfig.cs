@@ -222,7 +222,7 @@ namespace calrivex.MouseControl
 
 					
 					// パッドファイルの読み込み
-					if (!PADFileInfo.InitalizeDefaultPAD(padFile))
+					if (!PADFileInfo.InitializeDefaultPAD(padFile))
 					{
 						return false;
 					}

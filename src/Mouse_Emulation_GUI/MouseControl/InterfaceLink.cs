@@ -28,14 +28,14 @@ namespace calrivex.MouseControl
         /// <summary>
         /// PADファイル情報を格納
         /// </summary>
-        /// <param name="PAFilePath"></param>
+        /// <param name="PADFilePath"></param>
         /// <returns></returns>
-        public bool InitializePAD(string PAFilePath)
+        public bool InitializePAD(string PADFilePath)
         {
             AreaManager padManager = new AreaManager();
             try
             {
-                if (padManager.Initialize(PAFilePath))
+                if (padManager.Initialize(PADFilePath))
                 {
                     m_PadManager = padManager;
                     return true;

@@ -153,10 +153,10 @@ namespace calrivex.MouseControl
         } 
 
 
-        private bool isAcceptablePoints(PointF prePoint, PointF correntPoint)
+        private bool isAcceptablePoints(PointF prePoint, PointF currentPoint)
         {
-            double dX = correntPoint.X - prePoint.X;
-            double dY = correntPoint.Y - prePoint.Y;
+            double dX = currentPoint.X - prePoint.X;
+            double dY = currentPoint.Y - prePoint.Y;
 
             double length = Math.Sqrt(dX * dX + dY * dY);
 

@@ -35,7 +35,7 @@ namespace calrivex.MouseControl
         //背景画像をPowerPointで投影する際のpictureboxの中心座標と大きさ
         private const string XML_ELE_ATR_SLIDE_X = "slidecenterx";
         private const string XML_ELE_ATR_SLIDE_Y = "slidecentery";
-        private const string XML_ELE_ATR_SKIDE_HEGHT = "slideheight";
+        private const string XML_ELE_ATR_SLIDE_HEIGHT = "slideheight";
 
         public const string DEFAULT_SHEETNAME = "A4";
 		public const int DEFAULT_SHEETDIRECTION = 1;        // 縦：1(縦) 横：0

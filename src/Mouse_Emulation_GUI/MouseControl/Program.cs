@@ -49,12 +49,12 @@ namespace calrivex.MouseControl
             Actions actions = new Actions();
             actions.ScreenBounds = Screen.PrimaryScreen.Bounds;
             actions.UserAreaInfo = PADFileInfo.UserAreaInfo;
-            actions.DefaultUserAreaInfo = PADFileInfo.DeafultUserAreaInfo;
+            actions.DefaultUserAreaInfo = PADFileInfo.DefaultUserAreaInfo;
             actions.DefaultTarget = AppConfig.DefaultTargetApplication;
-            actions.ModeChangeLButtonDownEventHander += delegate { screens.ButtonMode = MouseModes.LeftDown; };
-            actions.ModeChangeLButtonUpEventHander += delegate { screens.ButtonMode = MouseModes.LeftUp; };
-            actions.ModeChangeRButtonDownEventHander += delegate { screens.ButtonMode = MouseModes.RightDown; };
-            actions.ModeChangeRButtonUpEventHander += delegate { screens.ButtonMode = MouseModes.RightUp; };
+            actions.ModeChangeLButtonDownEventHandler += delegate { screens.ButtonMode = MouseModes.LeftDown; };
+            actions.ModeChangeLButtonUpEventHandler += delegate { screens.ButtonMode = MouseModes.LeftUp; };
+            actions.ModeChangeRButtonDownEventHandler += delegate { screens.ButtonMode = MouseModes.RightDown; };
+            actions.ModeChangeRButtonUpEventHandler += delegate { screens.ButtonMode = MouseModes.RightUp; };
 
             PenDevice pen = new PenDevice(Console.In);
             pen.PenDown += delegate(string address, int x, int y)

@@ -371,19 +371,19 @@ namespace calrivex.MouseControl
         /// <summary>
         /// モードチェンジ（左ボタンダウン）コールバックイベント
         /// </summary>
-        public event EventHandler ModeChangeLButtonDownEventHander;
+        public event EventHandler ModeChangeLButtonDownEventHandler;
         /// <summary>
         /// モードチェンジ（左ボタンアップ）コールバックイベント
         /// </summary>
-        public event EventHandler ModeChangeLButtonUpEventHander;
+        public event EventHandler ModeChangeLButtonUpEventHandler;
         /// <summary>
         /// モードチェンジ（右ボタンダウン）コールバックイベント
         /// </summary>
-        public event EventHandler ModeChangeRButtonDownEventHander;
+        public event EventHandler ModeChangeRButtonDownEventHandler;
         /// <summary>
         /// モードチェンジ（右ボタンアップ）コールバックイベント
         /// </summary>
-        public event EventHandler ModeChangeRButtonUpEventHander;
+        public event EventHandler ModeChangeRButtonUpEventHandler;
         /// <summary>
         /// UserEvent EventArea ToolBoxEvent
         /// </summary>
@@ -594,30 +594,30 @@ namespace calrivex.MouseControl
         {
             if ("LBUTTONDOWN" == info.eventValue)
             {
-                if (ModeChangeLButtonDownEventHander != null)
+                if (ModeChangeLButtonDownEventHandler != null)
                 {
-                    ModeChangeLButtonDownEventHander(this, EventArgs.Empty);
+                    ModeChangeLButtonDownEventHandler(this, EventArgs.Empty);
                 }
             }
             else if ("LBUTTONUP" == info.eventValue)
             {
-                if (ModeChangeLButtonUpEventHander != null)
+                if (ModeChangeLButtonUpEventHandler != null)
                 {
-                    ModeChangeLButtonUpEventHander(this, EventArgs.Empty);
+                    ModeChangeLButtonUpEventHandler(this, EventArgs.Empty);
                 }
             }
             else if ("RBUTTONDOWN" == info.eventValue)
             {
-                if (ModeChangeRButtonDownEventHander != null)
+                if (ModeChangeRButtonDownEventHandler != null)
                 {
-                    ModeChangeRButtonDownEventHander(this, EventArgs.Empty);
+                    ModeChangeRButtonDownEventHandler(this, EventArgs.Empty);
                 }
             }
             else if ("RBUTTONUP" == info.eventValue)
             {
-                if (ModeChangeRButtonUpEventHander != null)
+                if (ModeChangeRButtonUpEventHandler != null)
                 {
-                    ModeChangeRButtonUpEventHander(this, EventArgs.Empty);
+                    ModeChangeRButtonUpEventHandler(this, EventArgs.Empty);
                 }
             }
         }

@@ -133,7 +133,7 @@ namespace calrivex.MouseControl
         /// <summary>
         /// 例外的にマージンを設定する
         /// </summary>
-        private bool CheckMargine(AppConfig.Option opt, 
+        private bool CheckMargin(AppConfig.Option opt, 
             out float margin_top, out float margin_bottom, out float margin_left, out float margin_right)
         {
             margin_top = 0;
@@ -201,7 +201,7 @@ namespace calrivex.MouseControl
                         {
                             rotate = optRotate;
                         }
-                        else if (CheckMargine(opt, out optTop, out optBottom, out optLeft, out optRight))
+                        else if (CheckMargin(opt, out optTop, out optBottom, out optLeft, out optRight))
                         {
                             margin_top = optTop;
                             margin_bottom = optBottom;

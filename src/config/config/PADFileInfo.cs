@@ -63,7 +63,7 @@ namespace calrivex.MouseControl {
             get { return m_UserAreaManager; }
         }
 
-        public static UserAreaManager DeafultUserAreaInfo {
+        public static UserAreaManager DefaultUserAreaInfo {
             get { return m_DefaultUserAreaManager; }
         }
 
@@ -171,20 +171,20 @@ namespace calrivex.MouseControl {
         /// <summary>
         /// PAD-file を与えて UserAreaManager の初期化を行う。
         /// </summary>
-        /// <param name="PAFilePath">PAFilePath</param>
+        /// <param name="PADFilePath">PADFilePath</param>
         /// <returns>成功した  true</returns>
-        public static bool InitializePAD(string PAFilePath) {
-            if (PAFilePath == null)
+        public static bool InitializePAD(string PADFilePath) {
+            if (PADFilePath == null)
                 return false;
 
-            return m_UserAreaManager.InitializePAD(PAFilePath);
+            return m_UserAreaManager.InitializePAD(PADFilePath);
         }
 
-        public static bool InitalizeDefaultPAD(string PAFilePath) {
-            if (PAFilePath == null)
+        public static bool InitializeDefaultPAD(string PADFilePath) {
+            if (PADFilePath == null)
                 return false;
 
-            return m_DefaultUserAreaManager.InitializePAD(PAFilePath);
+            return m_DefaultUserAreaManager.InitializePAD(PADFilePath);
         }
 
         /// <summary>
