@@ -361,7 +361,7 @@ namespace calrivex.MouseControl
 			
 			foreach (ScreenArea sArea in ActiveOperateSettingFile.m_ScreenAreas)
 			{
-				bool flexChk = false;
+				bool hasMargin = false;
 				List<Option> optlist = new List<Option>();
 				if (sArea.m_Options != null)
 				{
@@ -371,11 +371,11 @@ namespace calrivex.MouseControl
 						if (option.optionName.Equals("Margin", StringComparison.OrdinalIgnoreCase))
 						{
 							option.optionValue = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", top, left, right, bottom);
-							flexChk = true;
+							hasMargin = true;
 						}
 					}
 				}
-				if (!flexChk)
+				if (!hasMargin)
 				{
 					Option optionNew = new Option();
 					optionNew.optionName = "Margin";

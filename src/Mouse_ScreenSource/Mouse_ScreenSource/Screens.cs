@@ -427,7 +427,6 @@ namespace calrivex.MouseControl
             int dwProcessID = 0;
             foreach (Process p in ps)
             {
-                IntPtr hWnd = p.MainWindowHandle;
                 if (p.Id == EmulationCtrl.getCurrentActiveProcess())
                 {
                     return;

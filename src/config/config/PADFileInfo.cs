@@ -207,16 +207,16 @@ namespace calrivex.MouseControl {
                 return paperInfoAreaInfo;
             }
             float zoom;
-            float yo;
-            float imageWidth;
+            float comZoom;
+            float imageScale;
             float comTop;
             using (Bitmap img = new Bitmap(imagePath)) {
-                imageWidth = paperWidth / img.Width;
+                imageScale = paperWidth / img.Width;
 
                 zoom = paperWidth / (img.Width * (84.8f / img.HorizontalResolution));
-                _comHeight = (int)(imageWidth * img.Height);
+                _comHeight = (int)(imageScale * img.Height);
                 comTop = paperHeight - _comHeight;
-                yo = (comTop) / paperHeight;
+                comZoom = comTop / paperHeight;
 
             }
 
@@ -240,7 +240,7 @@ namespace calrivex.MouseControl {
                     paperInfoAreaInfo.Add(tool.m_name, areaInfo);
                 }
             }
-            m_UserAreaManager.SetComZoom(yo);
+            m_UserAreaManager.SetComZoom(comZoom);
             return paperInfoAreaInfo;
         }
 
@@ -267,7 +267,6 @@ namespace calrivex.MouseControl {
             float defSheetHeight = s.sheetheight + 64;
 
             float slideWidth = s.sheetwidth;
-            float slideHeight = s.sheetheight;
 
             float app_sa_top = 0;
             float app_sa_left = 0;
@@ -322,11 +321,8 @@ namespace calrivex.MouseControl {
             float defSheetWidth = s.sheetwidth + 64;
 
             float slideWidth = s.sheetwidth;
-            float sheetHeight = s.sheetheight;
 
-            float sheetWidth = screenAreaBounds.Width;
-            float sheetHeigth = screenAreaBounds.Height;
-            float sheetHDivW = sheetWidth / sheetHeigth;
+            float screenWDivH = screenAreaBounds.Width / screenAreaBounds.Height;
 
             float zoom = GetComZoom();
 
@@ -359,7 +355,7 @@ namespace calrivex.MouseControl {
                 app_sa_com_top = screenAreaBounds.Top * zoom + 32;
             } else {
                 //スクリーン初期値はホワイトボーディングのサイズと同じにする。
-                width = s.slideheight * sheetHDivW;
+                width = s.slideheight * screenWDivH;
                 height = s.slideheight;
                 top = s.slidecentery - (s.slideheight / 2) - 1;
                 left = s.slidecenterx - (width / 2) - 0.8f;
