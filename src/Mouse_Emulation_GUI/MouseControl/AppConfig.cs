@@ -344,9 +344,7 @@ namespace calrivex.MouseControl
         /// <returns></returns>
         private static bool TryParseFloat(string src, out float dest)
         {
-            bool suc = false;
-            suc=float.TryParse(src, NumberStyles.Float, CultureInfo.InvariantCulture, out dest);
-            return suc;
+            return float.TryParse(src, NumberStyles.Float, CultureInfo.InvariantCulture, out dest);
         }
 
 		/// <summary>

@@ -62,8 +62,7 @@ namespace calrivex.MouseControl
         {
             if (m_PadManager != null)
             {
-                UserArea[] userAreas =  m_PadManager.CheckUserAreas(address, x, y);
-                return userAreas;
+                return m_PadManager.CheckUserAreas(address, x, y);
             }
             else
             {
@@ -80,8 +79,7 @@ namespace calrivex.MouseControl
         {
             if (m_PadManager != null)
             {
-                UserArea[] userAreas = m_PadManager.GetUserAreas(address);
-                return userAreas;
+                return m_PadManager.GetUserAreas(address);
             }
             else
             {

@@ -300,17 +300,14 @@ namespace calrivex.MouseControl
 
         private bool AnalysisEventArea(AppConfig.ActionArea userarea)
         {
-            bool result = false;
             int ExecCount = 0;
             AppConfig.Event info;
             AppConfig.Event[] eventArray = userarea.m_Events;
 
             if (eventArray == null)
             {
-                return result;
+                return false;
             }
-
-            result = true;
 
             for (int nIndex = 0; nIndex < 100; nIndex++)
             {
@@ -338,7 +335,7 @@ namespace calrivex.MouseControl
                     }
                 }
             }
-            return result;
+            return true;
         }
 
         private bool CheckIFCondition(string beforeExecAreaName, string conditionAreaName)
@@ -417,8 +414,8 @@ namespace calrivex.MouseControl
                 {
                     if (0 < m_TargetDisplaySize.Width && 0 < m_TargetDisplaySize.Height)
                     {
-                        x = (int)((float)x / (float)m_TargetDisplaySize.Width * (float)m_ScreenBounds.Width);
-                        y = (int)((float)y / (float)m_TargetDisplaySize.Height * (float)m_ScreenBounds.Height);
+                        x = (int)((float)x / m_TargetDisplaySize.Width * m_ScreenBounds.Width);
+                        y = (int)((float)y / m_TargetDisplaySize.Height * m_ScreenBounds.Height);
                     }
                     bClick = true;
                 }
@@ -494,8 +491,7 @@ namespace calrivex.MouseControl
                 return;
             }
             // 通常処理
-            string keyStr;
-            keyStr = info.eventValue.Trim();
+            string keyStr = info.eventValue.Trim();
             keyStr = keyStr.Replace(" ", "");
             keyStr = keyStr.ToUpper();
 
@@ -505,11 +501,11 @@ namespace calrivex.MouseControl
             {
                 if(keyArray[nIndex].Equals("CTRL"))
                 {
-                    EmulationCtrl.KeyDown(0, (long)vkCtrl);
+                    EmulationCtrl.KeyDown(0, vkCtrl);
                 }
                 else if (keyArray[nIndex].Equals("SHIFT"))
                 {
-                    EmulationCtrl.KeyDown(0, (long)vkShift);
+                    EmulationCtrl.KeyDown(0, vkShift);
                 }
                 else if (keyArray[nIndex].Equals("ESC"))
                 {
@@ -529,11 +525,11 @@ namespace calrivex.MouseControl
             {
                 if (keyArray[nIndex].Equals("CTRL"))
                 {
-                    EmulationCtrl.KeyUp(0, (long)vkCtrl);
+                    EmulationCtrl.KeyUp(0, vkCtrl);
                 }
                 else if (keyArray[nIndex].Equals("SHIFT"))
                 {
-                    EmulationCtrl.KeyUp(0, (long)vkShift);
+                    EmulationCtrl.KeyUp(0, vkShift);
                 }
                 else
                 {
@@ -575,7 +571,7 @@ namespace calrivex.MouseControl
             if (HARD_STRING_COUNT_LIMIT >= info.eventValue.Length)
             {
                 EmulationCtrl.SetClipboard(info.eventValue);
-                EmulationCtrl.KeyClick(0x56, (long)vkCtrl);
+                EmulationCtrl.KeyClick(0x56, vkCtrl);
             }
         }
 
@@ -651,10 +647,9 @@ namespace calrivex.MouseControl
 
         private bool ExecEvent(AppConfig.Event info, string execUserArea)
         {
-            bool result = false;
             if (!CheckIFCondition(execUserArea, info.eventCondition))
             {
-                return result;
+                return false;
             }
             if (info.eventName.IndexOf("CLICK") == 0)
             {
@@ -688,8 +683,7 @@ namespace calrivex.MouseControl
             {
                 doDiagramEvent(info);
             }
-            result = true;
-            return result;
+            return true;
         }
 
         private int GetFunctionKeyCode(string key)

@@ -121,13 +121,11 @@ namespace calrivex.MouseControl
 
         private float ParseFloat(string src)
         {
-            float result = 0.0f;
             if (String.IsNullOrEmpty(src))
             {
-                return result;
+                return 0.0f;
             }
-            result = float.Parse(src, System.Globalization.CultureInfo.InvariantCulture);
-            return result;
+            return float.Parse(src, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -265,8 +263,8 @@ namespace calrivex.MouseControl
                 // 0°回転
                 case 0:
                     trans_matrix.Translate(areaOffsetX, areaOffsetY, MatrixOrder.Append);
-                    float scaleX = ((float)(m_ScreenBounds.Width - margin_left - margin_right) / paperRect.Width);
-                    float scaleY = ((float)(m_ScreenBounds.Height - margin_top - margin_bottom) / paperRect.Height);
+                    float scaleX = (m_ScreenBounds.Width - margin_left - margin_right) / paperRect.Width;
+                    float scaleY = (m_ScreenBounds.Height - margin_top - margin_bottom) / paperRect.Height;
                     trans_matrix.Scale(scaleX, scaleY, MatrixOrder.Append);
                     trans_matrix.Translate(margin_left, margin_top, MatrixOrder.Append);
                     break;
@@ -275,8 +273,8 @@ namespace calrivex.MouseControl
                     trans_matrix.Translate(areaOffsetX, areaOffsetY, MatrixOrder.Append);
                     trans_matrix.Rotate(90.0f, MatrixOrder.Append);
                     trans_matrix.Translate(paperRect.Height, 0, MatrixOrder.Append);
-                    scaleY = ((float)(m_ScreenBounds.Height - margin_top - margin_bottom) / (float)paperRect.Width);
-                    scaleX = ((float)(m_ScreenBounds.Width - margin_left - margin_right) / (float)paperRect.Height);
+                    scaleY = (m_ScreenBounds.Height - margin_top - margin_bottom) / paperRect.Width;
+                    scaleX = (m_ScreenBounds.Width - margin_left - margin_right) / paperRect.Height;
                     trans_matrix.Scale(scaleX, scaleY, MatrixOrder.Append);
                     trans_matrix.Translate(margin_left, margin_top, MatrixOrder.Append);
                     break;
@@ -285,8 +283,8 @@ namespace calrivex.MouseControl
                     trans_matrix.Translate(areaOffsetX, areaOffsetY, MatrixOrder.Append);
                     trans_matrix.Rotate(180.0f, MatrixOrder.Append);
                     trans_matrix.Translate(paperRect.Width, paperRect.Height, MatrixOrder.Append);
-                    scaleX = ((float)(m_ScreenBounds.Width - margin_left - margin_right) / (float)paperRect.Width);
-                    scaleY = ((float)(m_ScreenBounds.Height - margin_top - margin_bottom) / (float)paperRect.Height);
+                    scaleX = (m_ScreenBounds.Width - margin_left - margin_right) / paperRect.Width;
+                    scaleY = (m_ScreenBounds.Height - margin_top - margin_bottom) / paperRect.Height;
                     trans_matrix.Scale(scaleX, scaleY, MatrixOrder.Append);
                     trans_matrix.Translate(margin_left, margin_top, MatrixOrder.Append);
                     break;
@@ -295,8 +293,8 @@ namespace calrivex.MouseControl
                     trans_matrix.Translate(areaOffsetX, areaOffsetY, MatrixOrder.Append);
                     trans_matrix.Rotate(270.0f, MatrixOrder.Append);
                     trans_matrix.Translate(0, paperRect.Width, MatrixOrder.Append);
-                    scaleY = ((float)(m_ScreenBounds.Height - margin_top - margin_bottom) / (float)paperRect.Width);
-                    scaleX = ((float)(m_ScreenBounds.Width - margin_left - margin_right) / (float)paperRect.Height);
+                    scaleY = (m_ScreenBounds.Height - margin_top - margin_bottom) / paperRect.Width;
+                    scaleX = (m_ScreenBounds.Width - margin_left - margin_right) / paperRect.Height;
                     trans_matrix.Scale(scaleX, scaleY, MatrixOrder.Append);
                     trans_matrix.Translate(margin_left, margin_top, MatrixOrder.Append);
                     break;
