@@ -15,7 +15,7 @@ namespace calrivex.PADAreaManage
         /// <summary>
         /// ペン座標の単位（PAD単位の1/8）
         /// </summary>
-        private const float PEN_UNIT = 8.0f;
+        public const float PEN_UNIT = 8.0f;
 
         private Pad m_Pad = new Pad();
         private float m_ComZoom = 1;

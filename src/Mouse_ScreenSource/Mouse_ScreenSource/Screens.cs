@@ -175,14 +175,14 @@ namespace calrivex.MouseControl
             {
                 // 印刷エリアのサイズを取得
                 RectangleF paperRect = new RectangleF(
-                    area.correct_left * 8.0f, 
-                    area.correct_top * 8.0f, 
-                    area.width * 8.0f, 
-                    area.height * 8.0f);
+                    area.correct_left * AreaManager.PEN_UNIT, 
+                    area.correct_top * AreaManager.PEN_UNIT, 
+                    area.width * AreaManager.PEN_UNIT, 
+                    area.height * AreaManager.PEN_UNIT);
 
                 // ユーザーの描画エリアのオフセットを取得
-                float areaOffsetX = area.offsetDrawingAreaX * -8.0f;
-                float areaOffsetY = area.offsetDrawingAreaY * -8.0f;
+                float areaOffsetX = area.offsetDrawingAreaX * -AreaManager.PEN_UNIT;
+                float areaOffsetY = area.offsetDrawingAreaY * -AreaManager.PEN_UNIT;
 
                 // 描画回転
                 int rotate = 0;

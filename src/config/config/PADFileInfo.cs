@@ -31,14 +31,14 @@ namespace calrivex.MouseControl {
 
         // 操作シート情報
         private static String _activeSheetName = null;
-        private static int _activeSheetDirection = 1;   // 操作シートの向き
-        private static int _activeSheetType     = 0;   // 操作シートタイプ
+        private static int _activeSheetDirection = PowerPointInfo.DEFAULT_SHEETDIRECTION;   // 操作シートの向き
+        private static int _activeSheetType     = PowerPointInfo.DEFAULT_SHEETTYPE;   // 操作シートタイプ
 
         static PADFileInfo() {
             try {
-                _activeSheetName = "A4";
-                _activeSheetDirection = 1;
-                _activeSheetType = 0;
+                _activeSheetName = PowerPointInfo.DEFAULT_SHEETNAME;
+                _activeSheetDirection = PowerPointInfo.DEFAULT_SHEETDIRECTION;
+                _activeSheetType = PowerPointInfo.DEFAULT_SHEETTYPE;
             }
             catch (Exception) {
             }
