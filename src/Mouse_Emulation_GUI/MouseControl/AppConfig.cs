@@ -356,7 +356,7 @@ namespace calrivex.MouseControl
 		/// <param name="right"></param>
 		public static void setScreenAreaMargin(float top, float left, float bottom, float right)
 		{
-			
+			string margin = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", top, left, right, bottom);
 			foreach (ScreenArea sArea in ActiveOperateSettingFile.m_ScreenAreas)
 			{
 				bool hasMargin = false;
@@ -368,7 +368,7 @@ namespace calrivex.MouseControl
 						optlist.Add(option);
 						if (option.optionName.Equals("Margin", StringComparison.OrdinalIgnoreCase))
 						{
-							option.optionValue = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", top, left, right, bottom);
+							option.optionValue = margin;
 							hasMargin = true;
 						}
 					}
@@ -377,7 +377,7 @@ namespace calrivex.MouseControl
 				{
 					Option optionNew = new Option();
 					optionNew.optionName = "Margin";
-					optionNew.optionValue = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", top, left, right, bottom);
+					optionNew.optionValue = margin;
 					optlist.Add(optionNew);
 					sArea.m_Options = optlist.ToArray();
 				}
